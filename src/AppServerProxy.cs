@@ -40,9 +40,9 @@ namespace ServiceBridge
 
         /// <summary>
         /// Rebuilds the channel from the last Set_Appserver values and replays the last
-        /// ProgramLogin input. It therefore needs both to have been called before. Only a login
-        /// result of 1 counts as failure here, and ProgramLogin returns 0 when its own channel call
-        /// fails.
+        /// ProgramLogin input. It therefore needs both to have been called before. A login result
+        /// of 1 counts as failure here, and so does the 0 with p_data_out = 0 that ProgramLogin
+        /// returns when its own channel call fails.
         /// </summary>
         private void InicializaServer()
         {
@@ -50,7 +50,7 @@ namespace ServiceBridge
             // on the old one.
             Set_Appserver(g_valueA, g_valueB);
 
-            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int)
             {
                 throw (new COMException(g_Txterror));
             }
@@ -87,8 +87,10 @@ namespace ServiceBridge
 
 
         /// <summary>
-        /// Retries once after reconnecting on channel or timeout errors. If the retry also fails,
-        /// its exception leaves the catch block as is, not wrapped in a COMException.
+        /// Retries once after reconnecting on channel errors. If the retry also fails, its exception
+        /// leaves the catch block as is, not wrapped in a COMException. A timeout reconnects but
+        /// returns the re-login message without sending the delta again, since the server may
+        /// already have applied it.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -112,8 +114,7 @@ namespace ServiceBridge
             catch (TimeoutException ex)
             {
                 InicializaServer();
-                var pResult = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return pResult == null ? DBNull.Value : pResult;
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -122,7 +123,7 @@ namespace ServiceBridge
         }
 
         /// <summary>
-        /// Retries once on channel or timeout errors, like AS_ApplyUpdates.
+        /// Retries once after reconnecting on channel or timeout errors.
         /// </summary>
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData)
         {
@@ -508,8 +509,9 @@ namespace ServiceBridge
         }
 
         /// <summary>
-        /// Retries once after reconnecting on channel or timeout errors. A failure on the retry
-        /// propagates unwrapped.
+        /// Retries once after reconnecting on channel errors. A failure on the retry propagates
+        /// unwrapped. A timeout reconnects but returns the re-login message without running the
+        /// statement again, since the server may already have run it.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -539,11 +541,7 @@ namespace ServiceBridge
             catch (TimeoutException exM)
             {
                 InicializaServer();
-                object[] loc_pDataIN = (object[])pDataIN;
-                object[] loc_pDataOut;
-                int result = com.EjecutarSQL(loc_pDataIN, out loc_pDataOut, out pStError);
-                pDataOUT = loc_pDataOut;
-                return result;
+                throw new COMException(exM.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

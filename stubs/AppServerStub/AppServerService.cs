@@ -17,6 +17,8 @@ namespace AppServerStub
         // Providers are shared by all sessions: named lists of text rows.
         private static readonly Dictionary<string, List<string>> providers = new Dictionary<string, List<string>>();
         private static int sessions;
+        // Set by the tests: how long AS_ApplyUpdates and EjecutarSQL wait after their work is done.
+        public static TimeSpan ReplyDelay = TimeSpan.Zero;
 
         private readonly int session = Interlocked.Increment(ref sessions);
         private string user;
@@ -59,6 +61,7 @@ namespace AppServerStub
                     providers[ProviderName] = new List<string>();
                 providers[ProviderName].AddRange(rows);
             }
+            Thread.Sleep(ReplyDelay);
             ErrorCount = 0;
             return null;
         }
@@ -175,6 +178,7 @@ namespace AppServerStub
             }
             pDataOUT = new object[] { company, statement };
             pStError = "";
+            Thread.Sleep(ReplyDelay);
             return 0;
         }
     }

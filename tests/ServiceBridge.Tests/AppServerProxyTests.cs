@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using System.Text;
@@ -61,6 +62,30 @@ namespace ServiceBridge.Tests
             var packet = (byte[])proxy.AS_GetRecords(provider, wanted, out count, 0, null, ref parameters, ref ownerData);
             Assert.Equal("", parameters);
             return Encoding.UTF8.GetString(packet);
+        }
+
+        // What the stand-in logs while the action runs.
+        private static string Logged(Action action)
+        {
+            TextWriter console = Console.Out;
+            var log = new StringWriter();
+            Console.SetOut(log);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            return log.ToString();
+        }
+
+        // Makes the proxy's current channel give up on a call after half a second.
+        private void ShortenTimeout()
+        {
+            object com = typeof(AppServerProxy).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(proxy);
+            ((IContextChannel)com).OperationTimeout = TimeSpan.FromMilliseconds(500);
         }
 
         [Fact]
@@ -131,18 +156,7 @@ namespace ServiceBridge.Tests
             Assert.Equal(1, proxy.EjecutarSQL(new object[] { "" }, out dataOut, out error));
             Assert.Equal("La sentencia SQL está vacía", error);
 
-            TextWriter console = Console.Out;
-            var log = new StringWriter();
-            Console.SetOut(log);
-            try
-            {
-                proxy.ActualizarSalidas("nomina");
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            Assert.Contains("ana salió de nomina", log.ToString());
+            Assert.Contains("ana salió de nomina", Logged(() => proxy.ActualizarSalidas("nomina")));
         }
 
         [Fact]
@@ -166,10 +180,29 @@ namespace ServiceBridge.Tests
             Restart();
             Assert.Equal("r1", GetRecords("reconexion", -1, 0));
 
+            // Under Mono the first call after a restart times out: EjecutarSQL logs in again but
+            // does not send the statement a second time.
             Restart();
+            Assert.Throws<COMException>(() => proxy.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
             Assert.Equal(0, proxy.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
             // A new session: the company given to the old one is gone.
             Assert.Equal(new object[] { null, "SELECT 1" }, dataOut);
+
+            // A write that times out after the server has done it is not sent again.
+            AppServerService.ReplyDelay = TimeSpan.FromSeconds(2);
+            try
+            {
+                ShortenTimeout();
+                Assert.Throws<COMException>(() => Apply("reconexion", "r2"));
+                ShortenTimeout();
+                string log = Logged(() => Assert.Throws<COMException>(() => proxy.EjecutarSQL(new object[] { "UPDATE t" }, out dataOut, out error)));
+                Assert.Single(log.Split('\n'), line => line.Contains("EjecutarSQL(UPDATE t)"));
+            }
+            finally
+            {
+                AppServerService.ReplyDelay = TimeSpan.Zero;
+            }
+            Assert.Equal("r1\nr2", GetRecords("reconexion", -1, 0));
 
             Restart();
             Assert.Throws<COMException>(() => proxy.BuscarFechaServidor());
