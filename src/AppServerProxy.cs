@@ -105,7 +105,7 @@ namespace ServiceBridge
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 var pResult = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -155,14 +155,14 @@ namespace ServiceBridge
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 var result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref loc_params, ref OwnerData);
                 Params = "";
                 return result;
             }
-            catch (TimeoutException exM)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 var result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref loc_params, ref OwnerData);
@@ -196,7 +196,7 @@ namespace ServiceBridge
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_DataRequest(ProviderName, loc_data);
@@ -224,7 +224,7 @@ namespace ServiceBridge
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetProviderNames();
@@ -251,7 +251,7 @@ namespace ServiceBridge
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetParams(ProviderName, ref OwnerData);
@@ -278,7 +278,7 @@ namespace ServiceBridge
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
@@ -527,7 +527,7 @@ namespace ServiceBridge
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 // The array is cast again because locals declared in the try block are out of
