@@ -52,7 +52,7 @@ namespace ServiceBridge
 
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int)
             {
-                throw (new COMException(g_Txterror));
+                throw new COMException(g_Txterror);
             }
         }
         
@@ -128,17 +128,17 @@ namespace ServiceBridge
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData)
         {
             // The service gets an empty string instead of null text.
-            if ((CommandText == null))
-                CommandText = ("");
+            if (CommandText == null)
+                CommandText = "";
             // A DBNull from COM becomes "", which the block below wraps. Example: Params = DBNull
             // is sent as { "" }.
             if (Params is DBNull)
-                Params = ("");
+                Params = "";
 
             object[] loc_params;
             // A scalar such as 5 is sent as the one-element array { 5 }, since the contract takes
             // object[].
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
                 loc_params = (object[])Params;
             else
                 loc_params = new object[] { Params };
@@ -332,7 +332,7 @@ namespace ServiceBridge
                 g_data_in = p_data_in; // Guardo la conexión al servidor en una variable global para inicializar servidor en caso de caída del servidor
                 // p_data_in must be an object[]. Any other type throws InvalidCastException, which
                 // is rethrown as a COMException.
-                object[] loc_p_data_in = (object[])(p_data_in);
+                object[] loc_p_data_in = (object[])p_data_in;
                 object[] loc_pDataOut;
                 int result = com.ProgramLogin(loc_p_data_in, out loc_pDataOut, out p_txtError);
                 p_data_out = loc_pDataOut;
@@ -471,8 +471,7 @@ namespace ServiceBridge
             try
             {
                 object[] loc_pDataIn = (object[])pDataIN;
-                int result = com.GenerarRMT(loc_pDataIn);
-                return result;
+                return com.GenerarRMT(loc_pDataIn);
             }
             catch (FaultException ex)
             {
