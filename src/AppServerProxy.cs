@@ -31,8 +31,8 @@ namespace ServiceBridge
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
         public AppServerProxy()
         {
@@ -48,7 +48,7 @@ namespace ServiceBridge
         {
             // A faulted WCF channel cannot be reused, so a new one is built rather than retrying
             // on the old one.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
 
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int)
             {
@@ -57,13 +57,13 @@ namespace ServiceBridge
         }
         
         /// <summary>
-        /// The two values are kept so InicializaServer can rebuild an identical channel after a
-        /// failure.
+        /// valueA is the server's host and valueB its port. The two values are kept so
+        /// InicializaServer can rebuild an identical channel after a failure.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = valueA;
+            g_port = valueB;
             com = new ServiceWrapper<IAppServerService>(valueA, valueB).Channel;
         }
 
